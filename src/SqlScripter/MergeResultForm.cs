@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using SqlScripter.BusinessEntity;
 using SqlScripter.BusinessLogic;
+using MergeAction = SqlScripter.BusinessEntity.MergeAction;
 
 namespace SqlScripter
 {
@@ -162,6 +163,8 @@ namespace SqlScripter
                         {
                             folderList.DataSource = merger.Folders;
                             folderList.Columns["Merge"].Width = 40;
+                            // Mono makes every column of a List<T> read-only; the tick stays editable.
+                            folderList.Columns["Merge"].ReadOnly = false;
                             folderList.Columns["FolderName"].Width = 200;
                             folderList.Columns["Objects"].Width = 50;
                             folderList.Columns["Result"].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
@@ -254,6 +257,7 @@ namespace SqlScripter
 
             gridView.DataSource = sortedFiles;
             gridView.Columns["Merge"].Width = 20;
+            gridView.Columns["Merge"].ReadOnly = false;
             gridView.Columns["Name"].ReadOnly = true;
             gridView.Columns["Name"].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
             gridView.Columns["ImportToSourceComparison"].HeaderText = "Import/Source";

@@ -16,6 +16,6 @@ namespace SqlScripter.BusinessEntity
 
     public enum MergeAction
     {
-        None, Delete, Ignore, AutoMerged, Conflict, Merged, Save, NoChange
+        None, Delete, Ignore, AutoMerged, Conflict, Merged, Save, NoChange, CodeChanged, PortCode
     }
 }

@@ -273,10 +273,19 @@ namespace SqlScripter.BusinessLogic
         }
 
         /// <summary>
-        /// This always reports Skipped, so a target comparison classifies no files.
+        /// Dispatches as CompareFromSource does: a script to CompareSqlFilesFromTarget, another
+        /// comparable file to CompareBinaryFiles.
         /// </summary>
         private ComparisonResult CompareFromTarget(Folder currentImportFolder, string importfile)
         {
+            if (importfile.EndsWith("].sql", StringComparison.InvariantCultureIgnoreCase))
+            {
+                return CompareSqlFilesFromTarget(currentImportFolder, currentImportFolder.Dir.FullName + importfile, importfile, projectFolder);
+            }
+            else if (IsComparableFiletype(importfile))
+            {
+                CompareBinaryFiles(false, currentImportFolder, importfile);
+            }
             return ComparisonResult.Skipped;
         }
 
@@ -435,9 +444,6 @@ namespace SqlScripter.BusinessLogic
                     break;
             }
 
-            // The text is kept so the code can tell later whether the upgrade changed anything for
-            // a file that is new to the target.
-            string importContentBeforeUpgrade = sqlCodeToUpgrade.Text;
             this.UpgradeContent(file, sqlCodeToUpgrade);
             // An upgraded import that equals the current target needs no write, and it is not
             // counted as upgraded.
@@ -476,16 +482,8 @@ namespace SqlScripter.BusinessLogic
                 }
                 else
                 {
-                    // For a file that is new to the target, the upgraded text is written only when
-                    // the rules altered it.
-                    if (sqlCodeToUpgrade.Text == importContentBeforeUpgrade)
-                    {
-                        file.MergeAction = MergeAction.NoChange;
-                    }
-                    else
-                    {
-                        file.MergeAction = MergeAction.AutoMerged;
-                    }
+                    // A file that is new to the target is written as upgraded.
+                    file.MergeAction = MergeAction.AutoMerged;
                     file.UpgradedToTargetComparison = ComparisonResult.OnlyInImport;
                 }
                 return;
