@@ -19,7 +19,15 @@ namespace SqlScripter
                 form.ProjectFolder = args[1];
                 form.UnAttended = args.Length > 2 && string.Equals(args[2], "/unattended", StringComparison.OrdinalIgnoreCase);
             }
-            Application.Run(form);
+            try
+            {
+                Application.Run(form);
+            }
+            catch (ObjectDisposedException) when (form.IsDisposed)
+            {
+                // Under mono, Run fails on a form whose Load already ended the program with
+                // Application.Exit (the same folder twice, or the open dialog cancelled).
+            }
         }
     }
 }
