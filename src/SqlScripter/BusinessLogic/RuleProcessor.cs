@@ -50,8 +50,8 @@ namespace SqlScripter.BusinessLogic
         {
             get
             {
-                return this.filterRules.Select(t => t.Name + " v" + t.Version)
-                    .Concat(this.preValidationRules.Concat(this.validationRules).Concat(this.postValidationRules).Select(t => t.Name + " v" + t.Version));
+                return this.filterRules.Select(t => Label(t.Name, t.Version))
+                    .Concat(this.preValidationRules.Concat(this.validationRules).Concat(this.postValidationRules).Select(t => Label(t.Name, t.Version)));
             }
         }
 
@@ -80,7 +80,7 @@ namespace SqlScripter.BusinessLogic
                 if (action != DynamicFilterRule.NextAction.Continue)
                 {
                     Interlocked.Increment(ref this.scriptsExcluded);
-                    this.Fired(rule.Name + " v" + rule.Version);
+                    this.Fired(Label(rule.Name, rule.Version));
                     return action;
                 }
             }
@@ -127,8 +127,14 @@ namespace SqlScripter.BusinessLogic
         {
             foreach (SqlRule rule in rules)
             {
-                if (rule.Apply(sqlCode)) this.Fired(rule.Name + " v" + rule.Version);
+                if (rule.Apply(sqlCode)) this.Fired(Label(rule.Name, rule.Version));
             }
+        }
+
+        /// <summary>A rule's name and version, as the signature and the statistics show it.</summary>
+        private static string Label(string name, int version)
+        {
+            return name + " v" + version;
         }
 
         private void Fired(string rule)
