@@ -56,6 +56,7 @@ namespace SqlScripter.BusinessLogic
             {
                 Import = ReadText(ImportFolder + partialFileName),
                 Target = ReadText(ProjectFolder + partialFileName),
+                TargetWriteTime = File.GetLastWriteTimeUtc(ProjectFolder + partialFileName),
                 Source = record?[0],
                 MergedTarget = record?[1],
             };
@@ -63,8 +64,9 @@ namespace SqlScripter.BusinessLogic
             return entry;
         }
 
-        /// <summary>Records the files the merge wrote, deleted or took as merged, and writes the
-        /// cache file; the others keep their records.</summary>
+        /// <summary>Records the files the merge wrote or deleted, even with the text that was there,
+        /// told by the project file's last write time since Get, and the whitespace-only imports
+        /// taken as merged; writes the cache file. The others keep their records.</summary>
         public void Save()
         {
             foreach (KeyValuePair<string, Entry> pair in entries)
@@ -72,7 +74,7 @@ namespace SqlScripter.BusinessLogic
                 Entry entry = pair.Value;
                 string target = ReadText(ProjectFolder + pair.Key);
                 bool mergedWithoutWrite = entry.CompareImportToSource() == ComparisonResult.Similar && entry.IsTargetEqualToMergedTarget();
-                if (target == entry.Target && !mergedWithoutWrite) continue;
+                if (File.GetLastWriteTimeUtc(ProjectFolder + pair.Key) == entry.TargetWriteTime && !mergedWithoutWrite) continue;
                 if (entry.Import == null)
                     records.Remove(pair.Key);
                 else
@@ -123,6 +125,9 @@ namespace SqlScripter.BusinessLogic
             public string Import { get; internal set; }
             /// <summary>Gets the text of the project file now.</summary>
             public string Target { get; internal set; }
+            /// <summary>Gets the last write time of the project file when Target was read; a fixed
+            /// early time where there is no such file.</summary>
+            public System.DateTime TargetWriteTime { get; internal set; }
             /// <summary>Gets the project text recorded at the last merge.</summary>
             public string MergedTarget { get; internal set; }
 
