@@ -72,13 +72,12 @@ namespace SqlScripter.BusinessLogic
             foreach (KeyValuePair<string, Entry> pair in entries)
             {
                 Entry entry = pair.Value;
-                string target = ReadText(ProjectFolder + pair.Key);
                 bool mergedWithoutWrite = entry.CompareImportToSource() == ComparisonResult.Similar && entry.IsTargetEqualToMergedTarget();
                 if (File.GetLastWriteTimeUtc(ProjectFolder + pair.Key) == entry.TargetWriteTime && !mergedWithoutWrite) continue;
                 if (entry.Import == null)
                     records.Remove(pair.Key);
                 else
-                    records[pair.Key] = new[] { entry.Import, target };
+                    records[pair.Key] = new[] { entry.Import, ReadText(ProjectFolder + pair.Key) };
             }
             if (records.Count == 0 && !File.Exists(CacheFile)) return;
             Directory.CreateDirectory(ProjectFolder);
