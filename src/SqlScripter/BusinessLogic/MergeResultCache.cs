@@ -1,5 +1,6 @@
 namespace SqlScripter.BusinessLogic
 {
+    using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.IO;
@@ -126,7 +127,7 @@ namespace SqlScripter.BusinessLogic
             public string Target { get; internal set; }
             /// <summary>Gets the last write time of the project file when Target was read; a fixed
             /// early time where there is no such file.</summary>
-            public System.DateTime TargetWriteTime { get; internal set; }
+            public DateTime TargetWriteTime { get; internal set; }
             /// <summary>Gets the project text recorded at the last merge.</summary>
             public string MergedTarget { get; internal set; }
 
