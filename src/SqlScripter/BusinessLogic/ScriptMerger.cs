@@ -686,8 +686,8 @@ namespace SqlScripter.BusinessLogic
             this.ActionCompleted = false;
             this.ActionName = "Merging";
             this.stepProgressValue = 0;
-            // The maximum allows one step per folder plus two extra steps.
-            this.StepProgressMaxValue = this.Folders.Count() + 2;
+            // The maximum allows two steps per folder: its files queued, then its files written.
+            this.StepProgressMaxValue = this.Folders.Count() * 2;
             foreach (Folder subFolder in this.folders)
             {
                 this.StepName = $"Merging folder {subFolder.FolderName}";
