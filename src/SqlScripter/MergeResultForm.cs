@@ -56,7 +56,7 @@ namespace SqlScripter
             {
                 // Without a diff tool, both files are opened in separate Notepad windows, and only
                 // the second process is returned and awaited.
-                Process.Start(@"C:\Windows\system32\notepad.exe", left);
+                Process.Start(@"C:\Windows\system32\notepad.exe", left)?.Dispose();
 
                 cmd = @"C:\Windows\system32\notepad.exe";
                 args = right;
@@ -410,8 +410,8 @@ namespace SqlScripter
 
             try
             {
-                var proc = OpenMergeTool(left, tempFilePathMerge, right);
-                proc.WaitForExit();
+                using (var proc = OpenMergeTool(left, tempFilePathMerge, right))
+                    proc.WaitForExit();
 
                 // A merge file left behind by the tool is taken as the user's merge. In the branch
                 // without a cache entry the path is null and File.Exists returns false, so nothing
@@ -425,9 +425,10 @@ namespace SqlScripter
                     this.Invoke(new Action(UpdateFileList));
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // ignored
+                // A tool that fails to start, or a merged file that cannot be read, is shown.
+                this.Invoke(new EventHandler((sender, e) => MessageBox.Show(ex.ToString())));
             }
 
         }
@@ -471,7 +472,17 @@ namespace SqlScripter
                 // background task, with no user review.
                 if (UnAttended)
                     ApplyMerge();
-            });
+            }).ContinueWith(t => this.Invoke(new EventHandler((sender, e) =>
+            {
+                // A failed compare is shown, Compare can be tried again, and an unattended run
+                // ends.
+                timer1.Enabled = false;
+                mainProgressBar.Visible = false;
+                compareButton.Enabled = true;
+                MessageBox.Show(t.Exception.InnerException.ToString());
+                if (UnAttended)
+                    Application.Exit();
+            })), TaskContinuationOptions.OnlyOnFaulted);
             // The timer polls merger progress while the background compare runs, and it re-enables
             // the buttons on completion.
             timer1.Enabled = true;
@@ -531,8 +542,13 @@ namespace SqlScripter
             catch (Exception ex)
             {
                 // A failed merge shows the exception, but MergeComplete is not called, so the
-                // merge button stays disabled.
-                this.Invoke(new EventHandler((sender, e) => MessageBox.Show(ex.ToString())));
+                // merge button stays disabled; an unattended run ends.
+                this.Invoke(new EventHandler((sender, e) =>
+                {
+                    MessageBox.Show(ex.ToString());
+                    if (UnAttended)
+                        Application.Exit();
+                }));
             }
         }
 
