@@ -159,9 +159,8 @@ namespace SqlScripter.BusinessLogic
             this.NewStep($"Comparing Files in {dirImport.Name}", totalFiles + this.Folders.Count());
             this.LoadServerName();
 
-            Parallel.ForEach(this.Folders, (Folder f) =>
+            Parallel.ForEach(this.Folders, (Folder currentImportFolder) =>
             {
-                Folder currentImportFolder = f;
                 HashSet<string> hashProjectfiles;
 
                 if (Directory.Exists(projectFolder + "\\" + currentImportFolder.Dir.Name))
@@ -546,7 +545,7 @@ namespace SqlScripter.BusinessLogic
             {
                 ServerName = this.serverName,
                 ObjectType = PathHelper.GetObjectType(file.DbPartialFileName),
-                DbName = file.SubFolder.FolderName.TrimStart(Array.Empty<char>()),
+                DbName = file.SubFolder.FolderName.TrimStart(),
                 Path = importFolder,
                 ObjectName = Path.GetFileNameWithoutExtension(file.DbPartialFileName),
                 RuleResults = new List<RuleResult>()
