@@ -337,26 +337,24 @@ namespace SqlScripter
             // files; Interlocked keeps the count unique across pool threads.
             var thisFileNum = Interlocked.Increment(ref globalFileCounter);
 
-            var ix = file.DbPartialFileName.LastIndexOf('.');
-
             string filePathLeft, filePathRight,tempFilePathLeft, tempFilePathRight, tempFilePathMerge;
              
             if (file.MergeResultCacheEntry!=null)
             {
                 var tempFolder = Path.GetTempPath();
-                filePathLeft = tempFolder + $"\\{thisFileNum}.Source." + "SQL";
+                filePathLeft = tempFolder + $"\\{thisFileNum}.Source.SQL";
                 File.WriteAllText(filePathLeft, file.MergeResultCacheEntry.Source);
 
-                filePathRight= tempFolder + $"\\{thisFileNum}.Import." + "SQL";
+                filePathRight= tempFolder + $"\\{thisFileNum}.Import.SQL";
                 File.WriteAllText(filePathRight, file.MergeResultCacheEntry.Import);
 
-                tempFilePathLeft = tempFolder + $"\\{thisFileNum}.UpgradedImport." + "SQL";
+                tempFilePathLeft = tempFolder + $"\\{thisFileNum}.UpgradedImport.SQL";
                 File.WriteAllText(tempFilePathLeft, file.UpgradedImportContent);
 
-                tempFilePathRight = tempFolder + $"\\{thisFileNum}.Target." + "SQL";
+                tempFilePathRight = tempFolder + $"\\{thisFileNum}.Target.SQL";
                 File.WriteAllText(tempFilePathRight, file.MergeResultCacheEntry.Target);
 
-                tempFilePathMerge = tempFolder + $"\\{thisFileNum}.Merged." + "SQL";
+                tempFilePathMerge = tempFolder + $"\\{thisFileNum}.Merged.SQL";
                 // The stale merge file from an earlier run with the same number is removed when
                 // there is no merged content, so a file found after the tool exits can only come
                 // from this session.
@@ -584,9 +582,9 @@ namespace SqlScripter
                 var files = (List<FileComparison>) gridView.DataSource;
                 var first = files.FirstOrDefault();
                 if (first == null) return;
-                var cmd = !first.Merge;
+                var merge = !first.Merge;
                 foreach (var t in files)
-                    t.Merge = cmd;
+                    t.Merge = merge;
                 e.Handled = true;
                 gridView.Invalidate();
 
