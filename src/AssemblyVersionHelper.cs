@@ -17,17 +17,15 @@ public static class AssemblyVersionHelper
         Assembly exeAssembly = Assembly.GetExecutingAssembly();
         Version version = exeAssembly.GetName().Version;
         string name = exeAssembly.GetName().Name;
-        object companyObj = null;
+        AssemblyCompanyAttribute companyAttribute = null;
         object[] attrs = exeAssembly.GetCustomAttributes(typeof(AssemblyCompanyAttribute), inherit: true);
         // Only the first company attribute found is used.
         if (attrs.Length > 0)
         {
-            companyObj = attrs[0];
+            companyAttribute = (AssemblyCompanyAttribute)attrs[0];
         }
-        string company = ((AssemblyCompanyAttribute)companyObj)?.Company ?? "";
-        return String.Format(CultureInfo.InvariantCulture
-            , String.Format("{0} v{1}.{2}.{3}.{4} - {5}", name
-            , version.Major, version.Minor, version.Build, version.Revision, company)
-            );
+        string company = companyAttribute?.Company ?? "";
+        return String.Format(CultureInfo.InvariantCulture, "{0} v{1}.{2}.{3}.{4} - {5}", name
+            , version.Major, version.Minor, version.Build, version.Revision, company);
     }
 }
